@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class Billboard : MonoBehaviour
+{
+	private Transform _mainCamera;
+
+	// Use this for initialization
+	void Start () {
+		_mainCamera = Camera.main.transform;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		// Matches the camera's facing reversed, keeping text readable.
+		transform.forward = -_mainCamera.forward;
+	}
+}

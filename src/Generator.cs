@@ -1,0 +1,29 @@
+using UnityEngine;
+using NetworkId = UnityEngine.Networking.NetworkInstanceId;
+
+public class Generator : ConnectionPoint
+{
+	protected override void Start()
+	{
+		base.Start();
+
+		// Registers under this object's network id so wires can be keyed to it.
+		_connectionManager.RegisterGenerator(netId, this);
+	}
+
+	protected override void OnPlayerEnter(NetworkId playerId)
+	{
+		base.OnPlayerEnter(playerId);
+
+		//Check if player already has connection.
+		var s = _connectionManager.GetPlayerWire(playerId);
+
+		if (s == null) {
+			_connectionManager.CreateDynamicConnection (playerId, netId);
+		} else {
+			// Closes the carried wire at this generator, then starts a fresh one from here.
+			_connectionManager.CreateStaticConnection (playerId, s.GetEndId (), netId);
+			_connectionManager.CreateDynamicConnection (playerId, netId);
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class PlayerNetwork : NetworkBehaviour {
+    private ConnectionManager _generatorList;
+
+    public string GetNetId() {
+        return netId.ToString();
+    }
+
+    // --
+    void OnTriggerEnter(Collider col) {
+        // Wire breaking happens only on the server so the break is decided once.
+        if(!isServer) return;
+
+        WirePiece wire = col.GetComponent<WirePiece>();
+        if(wire != null) {
+            wire.Break(netId);
+        }
+    }
+}
