@@ -103,7 +103,7 @@ public class ConnectionManager : NetworkBehaviour {
                 NetworkInstanceId id = players[i];
                 // Clients and the server ease toward the same target, but only the server's easing
                 // can trigger EndGame.
-                CallRpcSyncScores(id, newScore[id]);
+                RpcSyncScores(id, newScore[id]);
                 StartCoroutine(IncreaseScore(id, newScore[id]));
             }
 
@@ -123,7 +123,7 @@ public class ConnectionManager : NetworkBehaviour {
             _state.Stop();
         }
         // The server applies the state locally, then mirrors it to the clients.
-        CallRpcSetGameState(value);
+        RpcSetGameState(value);
     }
     [ClientRpc]
     void RpcSetGameState(bool value) {
@@ -175,8 +175,8 @@ public class ConnectionManager : NetworkBehaviour {
         // RpcEndGame does the same on clients after pinning the winner's score.
         SetGameState(false);
         StopAllCoroutines();
-        CallRpcEndGame(winnerId);
-        CallRpcDisplayEndScreen(winnerId);
+        RpcEndGame(winnerId);
+        RpcDisplayEndScreen(winnerId);
     }
     [ClientRpc]
     void RpcDisplayEndScreen(NetworkInstanceId netId) {
@@ -221,7 +221,7 @@ public class ConnectionManager : NetworkBehaviour {
         // arrives.
         NetworkServer.Spawn(newWire);
 
-        CallRpcCreateDynamicConnection(wireReference.netId, playerId, conn0);
+        RpcCreateDynamicConnection(wireReference.netId, playerId, conn0);
     }
     [ClientRpc]
     public void RpcCreateDynamicConnection(NetworkInstanceId wireId, NetworkInstanceId playerId, NetworkInstanceId conn0) {
@@ -245,7 +245,7 @@ public class ConnectionManager : NetworkBehaviour {
         GameObject newWire = Instantiate<GameObject>(_staticWire, transform);
         StaticWire wireReference = newWire.GetComponent<StaticWire>();
         NetworkServer.Spawn(newWire);
-        CallRpcCreateStaticConnection(wireReference.netId, playerId, conn0, conn1);
+        RpcCreateStaticConnection(wireReference.netId, playerId, conn0, conn1);
     }
     [ClientRpc]
     public void RpcCreateStaticConnection(NetworkInstanceId wireId, NetworkInstanceId playerId, NetworkInstanceId conn0, NetworkInstanceId conn1) {
@@ -371,7 +371,7 @@ public class ConnectionManager : NetworkBehaviour {
             }
             else {
                 // Owned wires are unlit here and lit again only if a generator reaches them below.
-                _staticConnections[players[i]].CallRpcSetCharged(false);
+                _staticConnections[players[i]].RpcSetCharged(false);
             }
         }
         for (int i = 0; i < generators.Count; i++) {
@@ -403,14 +403,14 @@ public class ConnectionManager : NetworkBehaviour {
             NetworkInstanceId start = _staticConnections[connections[i]].GetStartId();
             NetworkInstanceId end = _staticConnections[connections[i]].GetEndId();
             if (start == netId || end == netId) {
-                _staticConnections[connections[i]].CallRpcSetCharged(true);
+                _staticConnections[connections[i]].RpcSetCharged(true);
                 Connector toLit = GetConnector(start);
                 if (toLit != null) {
-                    toLit.CallRpcSetCharged(true);
+                    toLit.RpcSetCharged(true);
                 }
                 toLit = GetConnector(end);
                 if (toLit != null) {
-                    toLit.CallRpcSetCharged(true);
+                    toLit.RpcSetCharged(true);
                 }
                 if (!visited.Contains(start)) {
                     visited.Add(start);
@@ -432,7 +432,7 @@ public class ConnectionManager : NetworkBehaviour {
         // reach it.
         List<NetworkInstanceId> keys = new List<NetworkInstanceId>(_connectors.Keys);
         for (int i = 0; i < keys.Count; i++) {
-            _connectors[keys[i]].CallRpcSetCharged(false);
+            _connectors[keys[i]].RpcSetCharged(false);
         }
     }
 

@@ -11,7 +11,7 @@ public class DataLobbyHook : LobbyHook {
         LobbyPlayer lobby = lobbyPlayer.GetComponent<LobbyPlayer>();
         PlayerSetup game = gamePlayer.GetComponent<PlayerSetup>();
 
-        game.NetworkPlayerName = lobby.playerName;
-        game.NetworkPlayerColor = lobby.playerColor;
+        game.PlayerName = lobby.playerName;
+        game.PlayerColor = lobby.playerColor;
     }
 }
