@@ -105,9 +105,8 @@ public class DynamicWire : NetworkBehaviour {
         _currentData.EndJoint = endJoint;
 
         for(int i = 0; i < wireCount; i++) {
-            // With a single piece this divides 0 by 0, and the resulting NaN makes that piece's
-            // position NaN.
-            float delta = (float)i / (float)(wireCount - 1);
+            // A single piece sits halfway along.
+            float delta = wireCount > 1 ? (float)i / (float)(wireCount - 1) : .5f;
             Vector3 pos = Vector3.Lerp(attach0.position, attach1.position, delta);
             Vector3 forward = (attach1.position - attach0.position).normalized;
 
