@@ -99,7 +99,8 @@ public class Session {
 
     // A remote client sends its player's position, facing where it walked, and a frame runs.
     static string Put(string name, Vector3 position) {
-        PlayerSync sync = Player(name) == null ? null : Player(name).GetComponent<PlayerSync>();
+        GameObject player = Player(name);
+        PlayerSync sync = player == null ? null : player.GetComponent<PlayerSync>();
         if (sync == null || sync.isLocalPlayer) return "no remote player " + name + "\n";
         Vector3 walked = position - sync.transform.position;
         Quaternion facing = walked == Vector3.zero ? sync.transform.rotation : Quaternion.LookRotation(walked);
