@@ -11,7 +11,7 @@ public class Billboard : MonoBehaviour
 	
 	// Update is called once per frame
 	void Update () {
-		// Matches the camera's facing reversed, keeping text readable.
-		transform.forward = -_mainCamera.forward;
+		// Matches the camera's facing, keeping text readable.
+		transform.forward = _mainCamera.forward;
 	}
 }

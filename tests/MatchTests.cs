@@ -45,7 +45,7 @@ public class MatchTests {
     public void KeysWalkAndTurnThePlayerWhileCameraAndLabelFollow() {
         LoadGame();
         string screen = Run("wait 2", "keys w 1", "show");
-        Assert.Contains("Alice RGBA(1, 0, 0, 1) at (-4, 0, 3) facing (0, 0, 1) walk True label facing (0, 0.8, -0.6)", screen);
+        Assert.Contains("Alice RGBA(1, 0, 0, 1) at (-4, 0, 3) facing (0, 0, 1) walk True label facing (0, -0.8, 0.6)", screen);
         Assert.Contains("camera at (-4, 8, -3) facing (0, -0.8, 0.6)", screen);
         Assert.Contains("at (-7, 0, 3) facing (-1, 0, 0) walk False", Run("keys a 1", "wait 0.1", "show"));
     }
