@@ -99,8 +99,8 @@ public class Session {
 
     // A remote client sends its player's position, facing where it walked, and a frame runs.
     static string Put(string name, Vector3 position) {
-        GameObject player = Player(name);
-        PlayerSync sync = player == null ? null : player.GetComponent<PlayerSync>();
+        PlayerData player = Player(name);
+        PlayerSync sync = player == null ? null : player.LocalObject.GetComponent<PlayerSync>();
         if (sync == null || sync.isLocalPlayer) return "no remote player " + name + "\n";
         Vector3 walked = position - sync.transform.position;
         Quaternion facing = walked == Vector3.zero ? sync.transform.rotation : Quaternion.LookRotation(walked);
@@ -109,11 +109,12 @@ public class Session {
         return "";
     }
 
-    static GameObject Player(string name) {
+    /// <summary>The game player of that name, or null.</summary>
+    public static PlayerData Player(string name) {
         PlayerList list = PlayerList.Singleton();
         if (list == null) return null;
         foreach (NetworkInstanceId id in list.GetAllId()) {
-            if (list.GetPlayer(id).PlayerName == name) return list.GetPlayer(id).LocalObject;
+            if (list.GetPlayer(id).PlayerName == name) return list.GetPlayer(id);
         }
         return null;
     }

@@ -15,11 +15,6 @@ public class MatchTests {
         Run("host Alice 1 0 0", "join Bob 0 0 1", "ready", "wait 3.1");
     }
 
-    static PlayerData Player(string name) {
-        PlayerList list = PlayerList.Singleton();
-        return list.GetAllId().Select(list.GetPlayer).First(p => p.PlayerName == name);
-    }
-
     static NetworkInstanceId Point(string name) {
         return GameObject.Find(name).GetComponent<ConnectionPoint>().netId;
     }
@@ -27,9 +22,9 @@ public class MatchTests {
     // Alice's score gained over one second, once the scoring runs steadily.
     float AliceGainsInOneSecond() {
         Run("wait 1");
-        float before = Player("Alice").Score;
+        float before = Session.Player("Alice").Score;
         Run("wait 1");
-        return Player("Alice").Score - before;
+        return Session.Player("Alice").Score - before;
     }
 
     [Fact]
@@ -73,7 +68,7 @@ public class MatchTests {
     [Fact]
     public void PoweredPointsScoreAndLightWhileTheRestStayDark() {
         LoadGame();
-        Player("Alice").Score = 2500.25f;
+        Session.Player("Alice").Score = 2500.25f;
         Assert.Contains("score 2500 bar 0.25 RGBA(1, 0, 0, 0.7)", Run("wait 2", "show"));
         string screen = Run("keys d 2.5", "show");
         Assert.Contains("Generator - Connector 1, 4 pieces in RGBA(1, 0, 0, 1), charged", screen);
@@ -87,11 +82,11 @@ public class MatchTests {
         LoadGame();
         Run("wait 2");
         ConnectionManager manager = ConnectionManager.Singleton();
-        NetworkInstanceId alice = Player("Alice").NetId, generator = Point("Generator");
+        NetworkInstanceId alice = Session.Player("Alice").NetId, generator = Point("Generator");
         manager.CreateStaticConnection(alice, generator, Point("Connector 1"));
         manager.CreateStaticConnection(alice, Point("Connector 1"), Point("Connector 2"));
         manager.CreateStaticConnection(alice, Point("Connector 2"), generator);
-        manager.CreateStaticConnection(Player("Bob").NetId, generator, Point("Connector 3"));
+        manager.CreateStaticConnection(Session.Player("Bob").NetId, generator, Point("Connector 3"));
         Assert.Equal(30, AliceGainsInOneSecond(), 2);
         Assert.Contains("Connector 3 lit", Run("show"));
     }
@@ -106,13 +101,13 @@ public class MatchTests {
         Assert.Equal(0, AliceGainsInOneSecond());
         Assert.Contains("Connector 1 dark", Run("show"));
         Run("put Bob 0 -0.5");
-        Assert.DoesNotContain(Object.FindObjectsOfType<DynamicWire>(), w => w.GetOwner() == Player("Alice").NetId);
+        Assert.DoesNotContain(Object.FindObjectsOfType<DynamicWire>(), w => w.GetOwner() == Session.Player("Alice").NetId);
     }
 
     [Fact]
     public void CrossingTheCapMidEasingEndsTheMatchOnceWithTheScorePinned() {
         LoadGame();
-        Player("Alice").Score = 9995;
+        Session.Player("Alice").Score = 9995;
         int stops = 0;
         _session.Scenes.State.OnStopped += () => stops++;
         string screen = Run("wait 2", "keys d 2.5", "wait 1", "show");
@@ -122,13 +117,13 @@ public class MatchTests {
         int stopsAtEnd = stops;
         Run("wait 1");
         Assert.Equal(stopsAtEnd, stops);
-        Assert.Equal(10000, Player("Alice").Score);
+        Assert.Equal(10000, Session.Player("Alice").Score);
     }
 
     [Fact]
     public void ReturnBringsEveryoneBackNotReadyForANewMatch() {
         LoadGame();
-        Player("Alice").Score = 9995;
+        Session.Player("Alice").Score = 9995;
         string screen = Run("wait 2", "keys d 2.5", "wait 1", "click return", "show");
         Assert.Contains("lobby player Alice RGBA(1, 0, 0, 1) not ready", screen);
         Assert.Contains("lobby player Bob RGBA(0, 0, 1, 1) not ready", screen);
