@@ -106,7 +106,7 @@ public class DynamicWire : NetworkBehaviour {
 
         for(int i = 0; i < wireCount; i++) {
             // A single piece sits halfway along.
-            float delta = wireCount > 1 ? (float)i / (float)(wireCount - 1) : .5f;
+            float delta = wireCount > 1 ? (float)i / (wireCount - 1) : .5f;
             Vector3 pos = Vector3.Lerp(attach0.position, attach1.position, delta);
             Vector3 forward = (attach1.position - attach0.position).normalized;
 

@@ -95,7 +95,7 @@ public class StaticWire : NetworkBehaviour {
         for(int i = 0; i < wireCount; i++) {
 
             // A wire of a single piece sits halfway along.
-            float delta = wireCount > 1 ? (float)i / (float)(wireCount - 1) : .5f;
+            float delta = wireCount > 1 ? (float)i / (wireCount - 1) : .5f;
             Vector3 pos = Vector3.Lerp(startPos, endPos, delta);
             Vector3 forward = (endPos - startPos).normalized;
 
