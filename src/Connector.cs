@@ -23,14 +23,14 @@ public class Connector : ConnectionPoint
 		base.OnPlayerEnter(playerId);
 
 		//Check if player already has connection.
-		var s = _connectionManager.GetPlayerWire(playerId);
+		var wire = _connectionManager.GetPlayerWire(playerId);
 
-		if (s == null) {
+		if (wire == null) {
 			_connectionManager.CreateDynamicConnection (playerId, netId);
 		} else {
 			// Finishing a carried wire also starts a new one here, so the player always leaves
 			// carrying a wire.
-			_connectionManager.CreateStaticConnection (playerId, s.GetEndId (), netId);
+			_connectionManager.CreateStaticConnection (playerId, wire.GetEndId (), netId);
 			_connectionManager.CreateDynamicConnection (playerId, netId);
 		}
 	}

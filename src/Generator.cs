@@ -16,13 +16,13 @@ public class Generator : ConnectionPoint
 		base.OnPlayerEnter(playerId);
 
 		//Check if player already has connection.
-		var s = _connectionManager.GetPlayerWire(playerId);
+		var wire = _connectionManager.GetPlayerWire(playerId);
 
-		if (s == null) {
+		if (wire == null) {
 			_connectionManager.CreateDynamicConnection (playerId, netId);
 		} else {
 			// Closes the carried wire at this generator, then starts a fresh one from here.
-			_connectionManager.CreateStaticConnection (playerId, s.GetEndId (), netId);
+			_connectionManager.CreateStaticConnection (playerId, wire.GetEndId (), netId);
 			_connectionManager.CreateDynamicConnection (playerId, netId);
 		}
 	}
