@@ -364,19 +364,19 @@ public class ConnectionManager : NetworkBehaviour {
 
         // This list ends up holding the ids of this player's static wires. Walking it backwards
         // keeps RemoveAt from skipping entries.
-        List<NetworkInstanceId> players = new List<NetworkInstanceId>(_staticConnections.Keys);
-        for (int i = players.Count - 1; i >= 0; i--) {
-            if (_staticConnections[players[i]].GetOwner() != playerId) {
-                players.RemoveAt(i);
+        List<NetworkInstanceId> playerWires = new List<NetworkInstanceId>(_staticConnections.Keys);
+        for (int i = playerWires.Count - 1; i >= 0; i--) {
+            if (_staticConnections[playerWires[i]].GetOwner() != playerId) {
+                playerWires.RemoveAt(i);
             }
             else {
                 // Owned wires are unlit here and lit again only if a generator reaches them below.
-                _staticConnections[players[i]].RpcSetCharged(false);
+                _staticConnections[playerWires[i]].RpcSetCharged(false);
             }
         }
         for (int i = 0; i < generators.Count; i++) {
             NetworkInstanceId gen = generators[i];
-            List<NetworkInstanceId> connection = new List<NetworkInstanceId>(players);
+            List<NetworkInstanceId> connection = new List<NetworkInstanceId>(playerWires);
             List<NetworkInstanceId> visitList = new List<NetworkInstanceId>();
             visitList = GeneratorConnections(gen, connection, visitList);
             List<NetworkInstanceId> toIgnore = new List<NetworkInstanceId>();
