@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 public class PlayerNetwork : NetworkBehaviour {
-    private ConnectionManager _generatorList;
+    private ConnectionManager _connectionManager;
 
     public string GetNetId() {
         return netId.ToString();
